@@ -637,7 +637,7 @@ public class UIManager : SingletonMB<UIManager>
         // This indexes DaytimeColors with no empty check, unlike ChangeDaytimeColors, so the array
         // must hold at least one color before any recap is shown.
         recaps[currentRecap].FishQuantity.color = DaytimeColors[Mathf.Clamp(GameManager.Instance.CurrentDayTime, 0, DaytimeColors.Length - 1)];
-        recaps[currentRecap].Show(fish, fishCount, true, fishRarity);
+        recaps[currentRecap].Show(fish, fishCount, instant, fishRarity);
         currentRecap++;
         // Wraps back to the first slot once maxRecaps is reached; with maxRecaps of 0 or less it
         // wraps after every recap.
@@ -901,16 +901,16 @@ public class UIManager : SingletonMB<UIManager>
     /// </summary>
     public void RefreshNoAds()
     {
-        if (GameManager.NoAdVersion)
-        {
-            return;
-        }
+        if (noAdsButton)
+            noAdsButton.SetActive(!GameManager.NoAdVersion);
     }
 
     public void ShowGDPR()
     {
         if (GameManager.NoAdVersion)
             return;
+
+        VoodooSauce.ShowConsent();
     }
 
     /// <summary>
