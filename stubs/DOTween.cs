@@ -16,11 +16,11 @@ namespace DG.Tweening
         internal float duration;
         internal Action<float> apply;
         internal bool finished;
-        private float elapsed;
+        private int frames;
 
-        internal void Advance(float deltaTime)
+        internal void Advance()
         {
-            elapsed = Math.Min(elapsed + deltaTime, duration);
+            float elapsed = Math.Min(++frames / (float)Time.frameRate, duration);
             apply(duration > 0f ? elapsed / duration : 1f);
             finished = elapsed >= duration;
         }
@@ -52,9 +52,9 @@ namespace DG.Tweening
             return tween;
         }
 
-        internal static void Update(float deltaTime)
+        internal static void Update()
         {
-            tweens.ToList().ForEach(t => t.Advance(deltaTime));
+            tweens.ToList().ForEach(t => t.Advance());
             tweens.RemoveAll(t => t.finished);
         }
 

@@ -322,10 +322,11 @@ namespace UnityEngine
 
     public static class Time
     {
+        internal const int frameRate = 60;
         internal static int frameCount;
 
-        public static float deltaTime => 1f / 60f;
-        public static float time => frameCount / 60f;
+        public static float deltaTime => 1f / frameRate;
+        public static float time => frameCount / (float)frameRate;
     }
 
     public static class Application
@@ -409,7 +410,7 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour behaviour in behaviours.Where(b => b && b.gameObject.activeInHierarchy))
                 behaviour.Call("Update");
-            DG.Tweening.DOTween.Update(Time.deltaTime);
+            DG.Tweening.DOTween.Update();
             coroutines.ToList().ForEach(c => c.Step());
             coroutines.RemoveAll(c => c.done);
         }
@@ -419,7 +420,7 @@ namespace UnityEngine
         /// </summary>
         public static void Run(float seconds)
         {
-            for (int i = 0; i < Mathf.RoundToInt(seconds * 60f); i++)
+            for (int i = 0; i < Mathf.RoundToInt(seconds * Time.frameRate); i++)
                 Frame();
         }
 
