@@ -56,7 +56,7 @@ public static class Program
         else if (method != null)
         {
             ParameterInfo[] parameters = method.GetParameters();
-            method.Invoke(scene.UI, parameters.Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray());
+            method.Invoke(scene.UI, BindingFlags.DoNotWrapExceptions, null, parameters.Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray(), null);
         }
         else
         {

@@ -35,17 +35,29 @@ public class DataManager : SingletonMB<DataManager>
     /// Length of the line in meters.
     /// </summary>
     public int LineLengthValue => 10 + 5 * lineLengthLevel;
+    /// <summary>
+    /// Price of the next level of line length.
+    /// </summary>
     public long LineLengthPrice => Price(50, lineLengthLevel);
     /// <summary>
     /// Fish caught by one cast.
     /// </summary>
     public int LineStrengthValue => 1 + lineStrengthLevel;
+    /// <summary>
+    /// Price of the next level of line strength.
+    /// </summary>
     public long LineStrengthPrice => Price(50, lineStrengthLevel);
+    /// <summary>
+    /// Price of the next bait.
+    /// </summary>
     public long BaitPrice => Price(20, BaitOwned);
     /// <summary>
     /// Money earned per minute while the player is away.
     /// </summary>
     public long IdleValue => 10 + 10 * idleLevel;
+    /// <summary>
+    /// Price of the next level of money earned while away.
+    /// </summary>
     public long IdlePrice => Price(100, idleLevel);
 
     private static long Price(long basePrice, int level)
