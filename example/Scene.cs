@@ -38,7 +38,7 @@ public class Scene
         UIManager ui = scene.UI = Add<UIManager>(root, "Canvas");
         GameObject canvas = ui.gameObject;
 
-        ui.DaytimeColors = new[] { new Color(1f, 0.8f, 0.6f, 1f), Color.white, new Color(1f, 0.6f, 0.3f, 1f), new Color(0.6f, 0.7f, 1f, 1f) };
+        ui.DaytimeColors = new[] { new Color(1f, 0.8f, 0.6f, 1f), new Color(1f, 1f, 0.8f, 1f), new Color(1f, 0.6f, 0.3f, 1f), new Color(0.6f, 0.7f, 1f, 1f) };
         Set(ui, "moneyTextMesh", scene.MoneyText = Add<TextMeshProUGUI>(canvas, "Money"));
         Set(ui, "buttonsGroup", scene.ButtonsGroup = Add<CanvasGroup>(canvas, "Upgrades"));
         Set(ui, "lineLengthButton", AddButton(scene, scene.ButtonsGroup.gameObject, "length"));
