@@ -828,7 +828,7 @@ public class UIManager : SingletonMB<UIManager>
         ShowGroup(collectButtons, time);
 
         // The routine field is only set when the ad button exists; HideCollectButtons stops it
-        // without that check.
+        // only once it is set.
         if (rewardedAdButton)
             checkRewardedVidRoutine = StartCoroutine(CheckForRewardedVid());
 
@@ -847,7 +847,8 @@ public class UIManager : SingletonMB<UIManager>
 
         HideGroup(collectButtons, time);
 
-        StopCoroutine(checkRewardedVidRoutine);
+        if (checkRewardedVidRoutine != null)
+            StopCoroutine(checkRewardedVidRoutine);
 
         if (!GameManager.NoAdVersion)
             VoodooSauce.HideCrossPromo();

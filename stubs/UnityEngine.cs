@@ -249,8 +249,9 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine)
         {
-            if (routine != null)
-                routine.done = true;
+            if (routine == null)
+                throw new NullReferenceException("routine is null");
+            routine.done = true;
         }
     }
 

@@ -11,6 +11,7 @@ public class AdsTests : GameTest
     public void CollectButtons_FadeIn_WithCrossPromo_AndTheAdButtonFollowsTheVideo()
     {
         Scene scene = Start();
+        scene.UI.HideCollectButtons(0.3f);
         scene.UI.ShowCollectButtons(0.3f);
         Player.Run(0.3f);
         Assert.Equal(1f, scene.CollectButtons.alpha);
