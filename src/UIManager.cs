@@ -329,13 +329,7 @@ public class UIManager : SingletonMB<UIManager>
             priceSize = Mathf.Lerp(110, 65, Mathf.InverseLerp(3, 10, length.ToString().Length));
             // The template is rebuilt every frame because the price size is appended as a literal
             // into the size tag; {2} is the price slot and must stay after that tag.
-            currentTemplate = "<size=250%><sprite=0></size>\n" +
-            "<line-height=70%><color=white><b><cspace=-0.25em>-------------------</cspace></b></color>\n" +
-            "<size=90%>{0}</size>\n" +
-            "<color=white><b><cspace=-0.25em>-------------------</cspace></color>\n" +
-            "<size=110%><cspace=-0.2em>{1}</cspace></size>\n" +
-            "<color=white><cspace=-0.25em>-------------------</cspace></b></color></line-height><line-height=110%>\n" +
-            "<color=white><font=Chunkfive Ex SDF><cspace=0.1em><size=" + priceSize.ToString() + "%>{2}";
+            currentTemplate = textTemplate + "<size=" + priceSize.ToString() + "%>{2}";
 
             // Same depth test as above; at max depth the label shows the absolute max depth and
             // "MAX" instead of a price.
@@ -349,13 +343,7 @@ public class UIManager : SingletonMB<UIManager>
         if (lineStrengthTextMesh)
         {
             priceSize = Mathf.Lerp(110, 65, Mathf.InverseLerp(3, 10, strength.ToString().Length));
-            currentTemplate = "<size=250%><sprite=0></size>\n" +
-            "<line-height=70%><color=white><b><cspace=-0.25em>-------------------</cspace></b></color>\n" +
-            "<size=90%>{0}</size>\n" +
-            "<color=white><b><cspace=-0.25em>-------------------</cspace></color>\n" +
-            "<size=110%><cspace=-0.2em>{1}</cspace></size>\n" +
-            "<color=white><cspace=-0.25em>-------------------</cspace></b></color></line-height><line-height=110%>\n" +
-            "<color=white><font=Chunkfive Ex SDF><cspace=0.1em><size=" + priceSize.ToString() + "%>{2}";
+            currentTemplate = textTemplate + "<size=" + priceSize.ToString() + "%>{2}";
 
             lineStrengthTextMesh.text = string.Format(currentTemplate, "力量",
             DataManager.Instance.LineStrengthValue.ToString() + "条鱼", "$" + strength.ToString("N0", nfi));
@@ -363,13 +351,7 @@ public class UIManager : SingletonMB<UIManager>
         if (baitTextMesh)
         {
             priceSize = Mathf.Lerp(110, 65, Mathf.InverseLerp(3, 10, bait.ToString().Length));
-            currentTemplate = "<size=250%><sprite=0></size>\n" +
-            "<line-height=70%><color=white><b><cspace=-0.25em>-------------------</cspace></b></color>\n" +
-            "<size=90%>{0}</size>\n" +
-            "<color=white><b><cspace=-0.25em>-------------------</cspace></color>\n" +
-            "<size=110%><cspace=-0.2em>{1}</cspace></size>\n" +
-            "<color=white><cspace=-0.25em>-------------------</cspace></b></color></line-height><line-height=110%>\n" +
-            "<color=white><font=Chunkfive Ex SDF><cspace=0.1em><size=" + priceSize.ToString() + "%>{2}";
+            currentTemplate = textTemplate + "<size=" + priceSize.ToString() + "%>{2}";
 
             baitTextMesh.text = string.Format(currentTemplate, "BAIT",
             DataManager.Instance.BaitOwned.ToString(), "$" + bait.ToString("N0", nfi));
@@ -377,13 +359,7 @@ public class UIManager : SingletonMB<UIManager>
         if (idleTextMesh)
         {
             priceSize = Mathf.Lerp(110, 65, Mathf.InverseLerp(3, 10, idle.ToString().Length));
-            currentTemplate = "<size=250%><sprite=0></size><line-height=110%>\n</line-height>" +
-            "<line-height=60%><color=white><b><cspace=-0.25em>-------------------</cspace></b></color>\n" +
-            "<size=90%>{0}</size>\n" +
-            "<color=white><b><cspace=-0.25em>-------------------</cspace></color>\n" +
-            "<size=90%><cspace=-0.2em>{1}</cspace></size>\n" +
-            "<color=white><cspace=-0.25em>-------------------</cspace></b></color></line-height><line-height=110%>\n" +
-            "<color=white><font=Chunkfive Ex SDF><cspace=0.1em><size=" + priceSize.ToString() + "%>{2}";
+            currentTemplate = offlineEarningsTemplate + "<size=" + priceSize.ToString() + "%>{2}";
 
             idleTextMesh.text = string.Format(currentTemplate, "离线收益",
             "+$" + FormatNumber(DataManager.Instance.IdleValue) + "/分钟", "$" + idle.ToString("N0", nfi));
