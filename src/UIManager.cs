@@ -297,7 +297,6 @@ public class UIManager : SingletonMB<UIManager>
     /// </summary>
     protected void Update()
     {
-        long playerMoney = DataManager.Instance.Money;
         long length = DataManager.Instance.LineLengthPrice;
         long strength = DataManager.Instance.LineStrengthPrice;
         long bait = DataManager.Instance.BaitPrice;
@@ -511,7 +510,7 @@ public class UIManager : SingletonMB<UIManager>
     {
         if (buttonsGroup.alpha > 0)
             HideGroup(buttonsGroup, t);
-        if (optionsToggle && optionsToggle)
+        if (optionsToggle)
             optionsToggle.isOn = false;
     }
     #endregion
