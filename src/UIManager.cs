@@ -437,15 +437,15 @@ public class UIManager : SingletonMB<UIManager>
 
         // The button is usable only when money covers the price, and both the button and its label
         // dim to 70% alpha otherwise.
-        bool better = DataManager.Instance.Money >= price;
+        bool affordable = DataManager.Instance.Money >= price;
 
-        button.interactable = better;
+        button.interactable = affordable;
         Color c = button.image.color;
-        c.a = better ? 1f : 0.7f;
+        c.a = affordable ? 1f : 0.7f;
         button.image.color = c;
 
         c = textMesh.color;
-        c.a = better ? 1f : 0.7f;
+        c.a = affordable ? 1f : 0.7f;
         textMesh.color = c;
     }
 
